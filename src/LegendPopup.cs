@@ -1,0 +1,23 @@
+using UnityEngine.UI;
+using DG.Tweening;
+using UnityEngine.Events;
+using com.beltelor.TLPLib.Concurrent;
+using com.beltelor.TLPLib.Functional;
+using UnityEngine;
+using com.beltelor.TLPLib.Reactive;
+
+public class LegendPopup : PopupBase {
+  [SerializeField] Button tutoriaButton;
+
+  /// <summary>
+  /// The tutorial button reports the press and then closes the popup. Closing the popup otherwise
+  /// does nothing.
+  /// </summary>
+  public void init(Act<Unit> onTutorialPressed) {
+    base.init(_ => { });
+    tutoriaButton.onClick.AddListener(() => {
+      onTutorialPressed(F.unit);
+      disableScreen();
+    });
+  }
+}
