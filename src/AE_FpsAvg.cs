@@ -1,8 +1,8 @@
 using com.beltelor.GoogleAnalytics;
-using com.beltelor.TLPGame.Analytics;
-using com.beltelor.TLPLib.Android.Bindings.Firebase.Analytics;
-using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.Functional;
+using com.beltelor.LORVARELGame.Analytics;
+using com.beltelor.LORVARELLib.Android.Bindings.Firebase.Analytics;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
 
 /// <summary>
 /// Average FPS event. The GA event has only the score field, set to fps.

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using com.beltelor.TLPLib.Concurrent;
+using com.beltelor.LORVARELLib.Concurrent;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,5 @@
 using System;
-using com.beltelor.TLPLib.Reactive;
+using com.beltelor.LORVARELLib.Reactive;
 using UnityEngine;
 
 public class Coin : Collectable {

@@ -1,4 +1,4 @@
-using com.beltelor.TLPGame.Purchases;
+using com.beltelor.LORVARELGame.Purchases;
 using UnityEngine;
 
 /// <summary>

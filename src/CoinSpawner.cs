@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using com.beltelor.TLPLib.Components.Interfaces;
-using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.Functional;
+using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
 using UnityEngine;
 
 /// <summary>

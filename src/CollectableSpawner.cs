@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Assets.Code.Utils;
-using com.beltelor.TLPLib.Reactive;
+using com.beltelor.LORVARELLib.Reactive;
 using UnityEngine;
 
 public class CollectableSpawner<A> : MonoBehaviour where A : Collectable  {

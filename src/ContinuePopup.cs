@@ -1,5 +1,5 @@
 using System;
-using com.beltelor.TLPLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Components.Interfaces;
 using UnityEngine;
 using UnityEngine.UI;
 

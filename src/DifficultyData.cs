@@ -1,6 +1,6 @@
 using System;
 using Assets.Code.UI;
-using com.beltelor.TLPLib.Reactive;
+using com.beltelor.LORVARELLib.Reactive;
 
 [Serializable]
 public class DifficultyData {

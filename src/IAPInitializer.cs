@@ -1,18 +1,18 @@
 using System;
-using com.beltelor.TLPGame;
-using com.beltelor.TLPGame.Init;
-using com.beltelor.TLPGame.Purchases;
-using com.beltelor.TLPLib.Concurrent;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Reactive;
-using com.beltelor.TLPLib.Utilities;
+using com.beltelor.LORVARELGame;
+using com.beltelor.LORVARELGame.Init;
+using com.beltelor.LORVARELGame.Purchases;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Reactive;
+using com.beltelor.LORVARELLib.Utilities;
 using UnityEngine;
-using com.beltelor.TLPLib.Logger;
-using com.beltelor.TLPGame.AdNetworks;
-using com.beltelor.TLPGame.Analytics;
-using com.beltelor.TLPGame.Configuration;
-using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.Data;
+using com.beltelor.LORVARELLib.Logger;
+using com.beltelor.LORVARELGame.AdNetworks;
+using com.beltelor.LORVARELGame.Analytics;
+using com.beltelor.LORVARELGame.Configuration;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Data;
 
 /** These (probably) will be moving to TLPGame after some more test runs of the iaps */
 public class IAPInitializer {

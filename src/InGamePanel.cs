@@ -1,5 +1,5 @@
-using com.beltelor.TLPLib.Concurrent;
-using com.beltelor.TLPLib.Extensions;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 

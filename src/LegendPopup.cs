@@ -1,10 +1,10 @@
 using UnityEngine.UI;
 using DG.Tweening;
 using UnityEngine.Events;
-using com.beltelor.TLPLib.Concurrent;
-using com.beltelor.TLPLib.Functional;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Functional;
 using UnityEngine;
-using com.beltelor.TLPLib.Reactive;
+using com.beltelor.LORVARELLib.Reactive;
 
 public class LegendPopup : PopupBase {
   [SerializeField] Button tutoriaButton;

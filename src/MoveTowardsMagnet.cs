@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
-using com.beltelor.TLPLib.Concurrent;
-using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Iter;
-using com.beltelor.TLPLib.Reactive;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Iter;
+using com.beltelor.LORVARELLib.Reactive;
 using UnityEngine;
 
-public class MoveTowardsMagnet : MonoBehaviour, com.beltelor.TLPLib.Components.Interfaces.IMB_FixedUpdate {
+public class MoveTowardsMagnet : MonoBehaviour, com.beltelor.LORVARELLib.Components.Interfaces.IMB_FixedUpdate {
     [NonSerialized] public PlayerSkinBinding binding;
 	public Rigidbody2D leftRigid;
 	public Rigidbody2D rightRigid;

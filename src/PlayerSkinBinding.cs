@@ -1,5 +1,5 @@
 using UnityEngine;
-using com.beltelor.TLPGame.Purchases;
+using com.beltelor.LORVARELGame.Purchases;
 
 public class PlayerSkinBinding : MonoBehaviour {
     public SkinPart leftPart;

@@ -1,5 +1,5 @@
 using System;
-using com.beltelor.TLPLib.Functional;
+using com.beltelor.LORVARELLib.Functional;
 using UnityEngine;
 
 public class PowerUpPrefab : CollectableData {

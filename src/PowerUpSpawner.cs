@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using com.beltelor.TLPLib.Components.Interfaces;
-using com.beltelor.TLPLib.Extensions;
+using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Extensions;
 using System;
 using UnityEngine;
 

@@ -1,6 +1,6 @@
-using com.beltelor.TLPLib.Concurrent;
-using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.Logger;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Logger;
 using UnityEngine;
 using Spine;
 using Spine.Unity;

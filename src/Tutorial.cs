@@ -1,8 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using com.beltelor.TLPLib.Components.Interfaces;
-using com.beltelor.TLPLib.Tween;
+using com.beltelor.LORVARELLib.Components.Interfaces;
+using com.beltelor.LORVARELLib.Tween;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;

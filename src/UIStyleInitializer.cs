@@ -1,7 +1,7 @@
 using Assets.Code.Game;
-using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.UI.Buttons;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.UI.Buttons;
 using UnityEngine;
 using UnityEngine.UI;
 

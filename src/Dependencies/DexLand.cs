@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using com.beltelor.TLPLib.Data;
-using com.beltelor.TLPLib.Logger;
-using com.beltelor.TLPLib.Reactive;
+using com.beltelor.LORVARELLib.Data;
+using com.beltelor.LORVARELLib.Logger;
+using com.beltelor.LORVARELLib.Reactive;
 using com.beltelor.u3d_gps_bridge;
 using UnityEngine;
 

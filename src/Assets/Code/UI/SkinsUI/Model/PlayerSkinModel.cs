@@ -1,10 +1,10 @@
 using System.Collections.Generic;
-using com.beltelor.TLPGame;
-using com.beltelor.TLPGame.Purchases;
-using com.beltelor.TLPLib.Data;
-using com.beltelor.TLPLib.Extensions;
-using com.beltelor.TLPLib.Functional;
-using com.beltelor.TLPLib.Reactive;
+using com.beltelor.LORVARELGame;
+using com.beltelor.LORVARELGame.Purchases;
+using com.beltelor.LORVARELLib.Data;
+using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Reactive;
 
 namespace Assets.Code.UI.SkinsUI.Model
 {
