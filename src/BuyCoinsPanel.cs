@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using com.beltelor.LORVARELLib.Concurrent;
 using UnityEngine;
 using UnityEngine.UI;
+using Dependencies;
 
 public class BuyCoinsPanel : PopupBase {
   [SerializeField] CoinPileListItemBinding pilePrefab;

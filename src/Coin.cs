@@ -15,7 +15,7 @@ public class Coin : Collectable {
   const float upwardMagnetSpeedMultiplier = 2.4f;
 
   public void init(
-    CollectableData collectable, Action<CollectableData> callback,
+    CollectableData collectable, Act<CollectableData> callback,
     Transform leftPlayerPos, Transform rightPlayerPos, RxRef<float> currentPlayerSpeed
   ) {
     base.init(collectable, callback);

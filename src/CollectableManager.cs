@@ -8,6 +8,7 @@ using com.beltelor.LORVARELLib.Reactive;
 using Spine.Unity;
 using UnityEngine;
 using DG.Tweening;
+using Dependencies;
 
 /// <summary>
 /// Handles coin and power-up pickups, and one active power-up with its countdown.

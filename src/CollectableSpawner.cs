@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Assets.Code.Utils;
 using com.beltelor.LORVARELLib.Reactive;

@@ -18,25 +18,25 @@ using com.beltelor.LORVARELLib.Data;
 public class IAPInitializer {
   // requires parsing of configs before usage
   readonly TLPGameLoader.IParseConfigsStageResult<Unit> parseResult;
-  public TLPGame tlpGame;
+  public LORVARELGame tlpGame;
   /// <summary>
   /// Sets up analytics, remote config, billing and ads. Ads are created from the config parse
   /// result, so parsing must be set up first.
   /// </summary>
   public readonly _Build.DexlandIAPs iaps;
-  Option<TLPAds> adsOpt = Option<TLPAds>.None;
-  public Option<TLPConfig> cfgOpt = Option<TLPConfig>.None;
+  Option<LORVARELAds> adsOpt = Option<LORVARELAds>.None;
+  public Option<LORVARELConfig> cfgOpt = Option<LORVARELConfig>.None;
   public RxRef<bool> adsSuicided = new RxRef<bool>(false);
   Option<ITLPSupportedIAB> iabOpt = Option<ITLPSupportedIAB>.None;
 
   public IAPInitializer(_Build.DexlandIAPs iaps) {
-    var analyticsDependencies = new TLPGame.AnalyticsDependencies(
-      googleAnalytics: TLPGameAnalytics.googleAnalytics,
-      firebaseAnalytics: TLPGameAnalytics.firebaseAnalytics,
-      settings: TLPAnalyticsSettings.instance
+    var analyticsDependencies = new LORVARELGame.AnalyticsDependencies(
+      gaClient: LORVARELGameAnalytics.googleAnalytics,
+      firebaseAnalytics: LORVARELGameAnalytics.firebaseAnalytics,
+      settings: LORVARELAnalyticsSettings.instance
     );
 
-    var analytics = new TLPAnalyticsReal(
+    var analytics = new LORVARELAnalyticsReal(
       gaClient: analyticsDependencies.gaClient, 
       firebaseAnalytics: analyticsDependencies.firebaseAnalytics, 
       settings: analyticsDependencies.settings
@@ -66,12 +66,12 @@ public class IAPInitializer {
       fetchLogger: Log.defaultLogger
     );
 
-    tlpGame = new TLPGame(
-      isDebug: false, 
-      tlpCfgSubsystem: parseResult.tlpCfgSubsystem.future, 
-      iabInitData: iabInitData, 
+    tlpGame = new LORVARELGame(
+      portrait: true, 
+      configuration: parseResult.tlpCfgSubsystem.future, 
+      iabOpts: iabInitData, 
       analyticsDependencies: analyticsDependencies, 
-      allSkus: this.iaps.skus
+      skus: this.iaps.skus
     );
 
     // iabOpt stays None until billing support resolves. If ads load before that, no purchase
@@ -125,7 +125,7 @@ public class IAPInitializer {
   /// Returns false until ads have loaded.
   /// </summary>
   public bool incentivizedAvailable() => 
-    adsOpt.fold(false, ads => ads.incentivizedAdAvailable.value);
+    adsOpt.fold(false, ads => ads.isIncentivizedAvailable().isDefined);
 
   public static Option<TLPIAB.InitData> iabOptions() {
     var platform = AppUtils.targetPlatform;

@@ -15,15 +15,16 @@ using com.beltelor.LORVARELLib.Logger;
 using com.beltelor.LORVARELLib.Reactive;
 using com.beltelor.LORVARELLib.Threads;
 using com.beltelor.LORVARELLib.Tween;
-using com.beltelor.LORVARELLib.Unity.RestApi;
 using com.beltelor.LORVARELLib.Utilities;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using Assets.Code.Screens;
-using PowerUpPrefab;
+using static PowerUpPrefab;
 using Code;
-using Reactive;
+using Code.Gameplay;
+using Dependencies;
+using Assets.Code.UI.SkinsUI.Model;
 using _Build;
 using TypeSafe;
 
@@ -79,8 +80,8 @@ public class PlayerState : MonoBehaviour, IMB_Start, IMB_Awake, IMB_Update {
   GoTweenFlow highscorePulseFlow;
   protected Subject<Unit> _collidedWithObstacle = new Subject<Unit>();
   protected Subject<Unit> _died = new Subject<Unit>();
-  public IObservable<Unit> collidedWithObstacle { get { return _collidedWithObstacle; } }
-  public IObservable<Unit> died { get { return _died; } }
+  public com.beltelor.LORVARELLib.Reactive.IObservable<Unit> collidedWithObstacle { get { return _collidedWithObstacle; } }
+  public com.beltelor.LORVARELLib.Reactive.IObservable<Unit> died { get { return _died; } }
   Option<CanvasGroup> unlockedScreen = F.none<CanvasGroup>();
   bool highFps;
 
@@ -162,8 +163,8 @@ public class PlayerState : MonoBehaviour, IMB_Start, IMB_Awake, IMB_Update {
       chooseSkinButton.gameObject.SetActive(true);
       iap.tlpGame.analytics.report(
         new AE_SkinSelected(
-          sku: skin.purchaseData.skuForPlatform(Application.platform),
-          totalUnlocked: PlayerSkinModel.cache.Count(s => s.Value.isUnlocked.value)
+          skin: skin.purchaseData.skuForPlatform(Application.platform),
+          unlockedCount: PlayerSkinModel.cache.Count(s => s.Value.isUnlocked.value)
         )
       );
       setUpPlayer(skin);

@@ -1,3 +1,4 @@
+using System;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Iter;
 using com.beltelor.LORVARELLib.Tween;

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using com.beltelor.LORVARELGame;
 using com.beltelor.LORVARELLib.Components.Interfaces;
@@ -5,7 +6,7 @@ using com.beltelor.LORVARELLib.Data;
 using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Reactive;
-using com.beltelor.LORVARELLib.UI.Buttons;
+using Dependencies;
 using UnityEngine;
 using UnityEngine.UI;
 

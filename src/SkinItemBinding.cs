@@ -2,6 +2,7 @@ using com.beltelor.LORVARELLib.Components.Interfaces;
 using com.beltelor.LORVARELLib.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
+using Assets.Code.UI.SkinsUI.Model;
 
 /// <summary>
 /// One entry in the skin list; the skin's trails are turned off so they do not emit in the menu.

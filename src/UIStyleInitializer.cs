@@ -1,7 +1,5 @@
-using Assets.Code.Game;
 using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.UI.Buttons;
 using UnityEngine;
 using UnityEngine.UI;
 

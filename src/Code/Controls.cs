@@ -1,6 +1,5 @@
 using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Logger;
-using shared.Debugging;
 using UnityEngine;
 using UnityEngine.UI;
 

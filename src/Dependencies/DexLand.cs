@@ -40,8 +40,8 @@ namespace Dependencies
     readonly RxRef<bool> _medUnlocked = PrefVal.player.boolean(MED_UNLOCK_PREF, false).toRxRef();
     readonly RxRef<bool> _hardUnlocked = PrefVal.player.boolean(HARD_UNLOCK_PREF, false).toRxRef();
 
-    public readonly IObservable<bool> medNewlyUnlocked; 
-    public readonly IObservable<bool> hardNewlyUnlocked;
+    public readonly com.beltelor.LORVARELLib.Reactive.IObservable<bool> medNewlyUnlocked; 
+    public readonly com.beltelor.LORVARELLib.Reactive.IObservable<bool> hardNewlyUnlocked;
 
     public readonly RxRef<int>[] highscores;
 

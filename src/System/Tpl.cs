@@ -75,4 +75,41 @@ namespace System {
     }
 
   }
+
+  [Serializable]
+  public struct Tpl<P1, P2> : IEquatable<Tpl<P1, P2>> {
+    public readonly P1 _1;
+    public readonly P2 _2;
+
+    public Tpl(P1 p1, P2 p2) {
+      _1 = p1;
+      _2 = p2;
+    }
+
+    public override string ToString() {
+      return string.Format("({0},{1})", _1, _2);
+    }
+
+    public override bool Equals(object o) {
+      return o is Tpl<P1, P2> && Equals((Tpl<P1, P2>) o);
+    }
+
+    public bool Equals(Tpl<P1, P2> t) {
+      return EqComparer<P1>.Default.Equals(_1, t._1) && EqComparer<P2>.Default.Equals(_2, t._2);
+    }
+
+    public override int GetHashCode() {
+      var hash = 17;
+      hash = 29 * hash + EqComparer<P1>.Default.GetHashCode(_1);
+      hash = 29 * hash + EqComparer<P2>.Default.GetHashCode(_2);
+      return hash;
+    }
+
+    public static bool operator ==(Tpl<P1, P2> lhs, Tpl<P1, P2> rhs) {
+      return lhs.Equals(rhs);
+    }
+    public static bool operator !=(Tpl<P1, P2> lhs, Tpl<P1, P2> rhs) {
+      return !lhs.Equals(rhs);
+    }
+  }
 }

@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Assets.Scripts.Code.ServerCommunication.LeaderBoard;
-using Code.Components;
 using Code.Data;
-using Code.Model;
-using TLP.UniStart.Copied.misc;
 using Utils.WeightedRandom;
 using com.beltelor.LORVARELLib.Components.Interfaces;
 using com.beltelor.LORVARELLib.Data;
@@ -13,7 +9,6 @@ using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Iter;
 using com.beltelor.LORVARELLib.Logger;
 using com.beltelor.LORVARELLib.Reactive;
-using shared;
 using Smooth.Pools;
 using UnityEngine;
 using Random = UnityEngine.Random;
@@ -225,7 +220,7 @@ namespace Code.Gameplay {
       if (data.enableScaling) pd.transform.localScale = pd.prefab.transform.localScale * sParams.scale.random;
       
       if (data.isObstacle) {
-        collectableManager.coinSpawner.spawnCoins(pd.transform, pd.prefab.spawnPos);
+        collectableManager.coinSpawner.spawnCoins(pd.transform, pd.prefab.spawnPos, false);
         pd.obstacleTheme.setTheme(theme);
       } else {
         collectableManager.coinSpawner.spawnCoinPile(pd.transform);

@@ -5,6 +5,8 @@ using Code;
 using com.beltelor.LORVARELGame;
 using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;
+using Dependencies;
+using Assets.Code.UI.SkinsUI.Model;
 
 namespace Assets.Code.Screens {
   public class SkinPurchasePopup : PopupBase {

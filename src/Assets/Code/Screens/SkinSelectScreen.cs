@@ -1,15 +1,15 @@
+using System;
 using System.Collections.Generic;
 using Code.Data;
 using com.beltelor.LORVARELGame;
 using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;
-using com.beltelor.LORVARELLib.Game;
-using shared.Debugging;
 using UnityEngine;
 using UnityEngine.UI;
 using com.beltelor.LORVARELLib.Components.Interfaces;
 using com.beltelor.LORVARELLib.Reactive;
+using Assets.Code.UI.SkinsUI.Model;
 using Coroutine = com.beltelor.LORVARELLib.Concurrent.Coroutine;
 
 namespace Assets.Code.Screens {
@@ -78,7 +78,7 @@ namespace Assets.Code.Screens {
                 gameObject.SetActive(true);
                 purchasePopup.gameObject.SetActive(false);
             });
-            _iap.lorvarelGame.iab.billingSupported
+            _iap.tlpGame.iab.billingSupported
                 .onComplete(iabSupported => {
                     // Listeners are added only once billing support is known, so clicks before
                     // then do nothing.

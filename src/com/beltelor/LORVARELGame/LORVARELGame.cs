@@ -13,7 +13,6 @@ using com.beltelor.LORVARELLib;
 using com.beltelor.LORVARELLib.Android;
 using com.beltelor.LORVARELLib.Android.Bindings;
 using com.beltelor.LORVARELLib.Android.Bindings.Firebase.Analytics;
-using com.beltelor.LORVARELLib.Collection;
 using com.beltelor.LORVARELLib.Components.DebugConsole;
 using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Data;
@@ -26,6 +25,7 @@ using com.beltelor.LORVARELLib.Utilities;
 using UnityEngine;
 using static com.beltelor.LORVARELLib.Extensions.AnyExts;
 using static com.beltelor.LORVARELLib.Logger.Log;
+using Coroutine = com.beltelor.LORVARELLib.Concurrent.Coroutine;
 
 namespace com.beltelor.LORVARELGame {
   public class LORVARELGame {
@@ -217,7 +217,7 @@ namespace com.beltelor.LORVARELGame {
       OnApplicationPause(false);
     }
 
-    public static void disableGameSound(IObservable<bool> disabledObs) {
+    public static void disableGameSound(LORVARELLib.Reactive.IObservable<bool> disabledObs) {
       var coroutineData = F.none<Tpl<float, Coroutine>>();
       disabledObs.subscribe(disabled => {
         if (isDebug) rdebug($"Disable Game Sound change: disabled={disabled}");
@@ -266,7 +266,7 @@ namespace com.beltelor.LORVARELGame {
     /// The overlay is created once, survives scene loads and starts hidden. Some value shows it and
     /// applies its spinner flag; None hides it.
     /// </summary>
-    public static void disableUIInput(IObservable<Option<BlockUI>> disabledObs) {
+    public static void disableUIInput(LORVARELLib.Reactive.IObservable<Option<BlockUI>> disabledObs) {
       var blockUI = MonoBehaviour.Instantiate(Resources.Load<LORVARELGameBlockUI>("LORVARELGame BlockUI"));
       UnityEngine.Object.DontDestroyOnLoad(blockUI.gameObject);
       blockUI.gameObject.SetActive(false);

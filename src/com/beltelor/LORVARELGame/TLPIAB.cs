@@ -25,6 +25,7 @@ namespace com.beltelor.LORVARELGame {
     IEnumerable<LORVARELSku> availableForPurchase { get; }
 
     Future<Option<LORVARELPurchase>> purchase(string sku);
+    Future<Option<ITLPSupportedIAB>> billingSupported { get; }
   }
   
   /// <summary>
