@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace UnityEngine {
   public enum Space { World = 0, Self = 1 }
 
-  public class Transform : Component {
+  public class Transform : Component, System.Collections.IEnumerable {
     internal Transform _parent;
     internal readonly List<Transform> children = new List<Transform>();
     internal Vector3 lp, ls = Vector3.one;
@@ -45,6 +45,7 @@ namespace UnityEngine {
     public Transform parent { get => _parent; set => SetParent(value, true); }
     public int childCount => children.Count;
     public Transform GetChild(int index) => children[index];
+    public System.Collections.IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
     /// <summary>A descendant by name or by "a/b" path.</summary>
     public Transform Find(string n) {
       var t = this;
