@@ -298,6 +298,7 @@ public class PlayerState : MonoBehaviour, IMB_Start, IMB_Awake, IMB_Update {
   /// spawner must already be assigned here, or this throws.
   /// </summary>
   public void Update() {
+    if (Input.GetKeyDown(KeyCode.Escape)) backClicked();
     spawner.doUpdate();
   }
 

@@ -8,6 +8,8 @@ namespace Code.Data {
         public SpriteRenderer renderer2;
 
         public void setTheme(int i) {
+            setTheme(renderer, i);
+            setTheme(renderer2, i);
         }
 
         public Sprite a, b, c;
