@@ -130,19 +130,20 @@ namespace Dexland.Example {
       }
       o.Append("\n  buttons:");
       foreach (var b in EngineHost.allObjects<Button>())
-        if (b.isActiveAndEnabled && b.interactable && alpha(b.transform) > 0) o.Append(" " + b.name);
+        if (b.isActiveAndEnabled && b.interactable && alpha(b.transform) > 0) o.Append(" " + clean(b.name));
       o.Append("\n");
       var mover = game.mover;
       o.Append(game.player.activeInHierarchy
-        ? $"  player: left {p(mover.leftRigid.transform.position)} right {p(mover.rightRigid.transform.position)}\n"
-        : "  player: hidden\n");
+        ? $"  player: left {p(mover.leftRigid.transform.position)} right {p(mover.rightRigid.transform.position)}"
+        : "  player: hidden");
+      o.Append($", skin {clean(game.currentSkin.name).Replace("Skin", "")}\n");
       var cam = Camera.main;
       o.Append(string.Format(CultureInfo.InvariantCulture, "  camera: x {0:0.00}, angle {1:0}\n", cam.transform.position.x, cam.transform.eulerAngles.z));
       bool inView(Component c) =>
         c.gameObject.activeInHierarchy && Math.Abs(c.transform.position.y - cam.transform.position.y) < cam.orthographicSize + 1;
       o.Append("  obstacles:");
       foreach (var d in EngineHost.allObjects<PooledData>().Where(inView))
-        o.Append($" {clean(d.name)} {p(d.transform.position)}");
+        o.Append($" {clean(d.name)}{(d.obstacleTheme != null ? "[" + d.obstacleTheme.renderer.sprite.name + "]" : "")} {p(d.transform.position)}");
       o.Append("\n  pickups:");
       foreach (var c in EngineHost.allObjects<Collectable>().Where(inView))
         o.Append($" {clean(c._collectable.name)} {p(c.transform.position)}");
