@@ -62,7 +62,7 @@ namespace Dexland.Example {
     /// Runs one command and returns what it prints:
     /// hold|release KEY (left, right, a, d, escape); touch X Y (pixels, origin bottom-left) and untouch;
     /// click NAME [N] (the Nth active, interactable button of that name, as a tap); wait SECONDS;
-    /// show; # comment; quit.
+    /// scroll DY (the active scroll views' content, canvas pixels, up); show; # comment; quit.
     /// </summary>
     public string run(string line) {
       var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -81,6 +81,9 @@ namespace Dexland.Example {
           EngineHost.release(0);
           return "";
         case "click": return click(arg);
+        case "scroll":
+          foreach (var r in EngineHost.allObjects<ScrollRect>().Where(r => r.isActiveAndEnabled)) r.scroll(new Vector2(0, number(arg)));
+          return "";
         case "wait":
           EngineHost.run(number(arg));
           return "";
