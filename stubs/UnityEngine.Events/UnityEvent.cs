@@ -14,7 +14,6 @@ namespace UnityEngine.Events {
 
     // Listeners run in the order added; duplicates are kept.
     public void AddListener(A call) { calls.Add(call); }
-    public void RemoveListener(A call) { calls.RemoveAll(c => c.Equals(call)); }
     public void RemoveAllListeners() { calls.Clear(); }
     // Listeners added or removed while invoking take effect from the next Invoke.
     protected A[] snapshot() => calls.ToArray();

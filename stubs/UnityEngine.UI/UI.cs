@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.EventSystems {
   public abstract class UIBehaviour : MonoBehaviour {
-    public virtual bool IsActive() => enabled && gameObject.activeInHierarchy;
+    public virtual bool IsActive() => isActiveAndEnabled;
   }
 }
 
@@ -73,15 +73,12 @@ namespace UnityEngine.UI {
   public struct UIVertex {
     public Vector3 position;
     public Color32 color;
-    public static UIVertex simpleVert = new UIVertex { color = new Color32(255, 255, 255, 255) };
   }
 
   // Indexed vertices; streams are triangle lists, three vertices per triangle.
   public class VertexHelper {
     readonly List<UIVertex> verts = new List<UIVertex>();
     readonly List<int> indices = new List<int>();
-
-    public int currentVertCount => verts.Count;
 
     public void GetUIVertexStream(List<UIVertex> stream) {
       stream.Clear();

@@ -5,7 +5,6 @@ namespace UnityEngine {
   public static class Application {
     public static bool isEditor => true;
     public static RuntimePlatform platform => RuntimePlatform.LinuxEditor;
-    public static string version => "1.0";
     /// <summary>Recorded in EngineHost.lastOpenedUrl.</summary>
     public static void OpenURL(string url) => EngineHost.lastOpenedUrl = url;
     /// <summary>Sets EngineHost.quitRequested; the host decides what to do.</summary>

@@ -8,9 +8,8 @@ namespace UnityEngine {
 
   [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
   public sealed class RequireComponent : Attribute {
-    public Type m_Type0, m_Type1, m_Type2;
+    public Type m_Type0;
     public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-    public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
   }
 
   [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
@@ -22,8 +21,6 @@ namespace UnityEngine {
   [AttributeUsage(AttributeTargets.Class)]
   public sealed class CreateAssetMenuAttribute : Attribute {
     public string menuName { get; set; }
-    public string fileName { get; set; }
-    public int order { get; set; }
   }
 
   [AttributeUsage(AttributeTargets.Class)]

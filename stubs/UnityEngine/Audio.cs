@@ -1,6 +1,4 @@
-// Stand-in for Unity's audio (AudioSource, AudioClip, AudioListener): playback state only, no sound.
-using System;
-
+// Stand-in for Unity's audio (AudioSource, AudioClip, AudioListener): data only, no sound.
 namespace UnityEngine {
   public class AudioClip : Object {
     public readonly float length;
@@ -12,18 +10,7 @@ namespace UnityEngine {
     public AudioClip clip;
     public float volume = 1f, pitch = 1f;
     public bool mute, loop;
-    [NonSerialized] bool playing;
-    [NonSerialized] float startedAt;
-
-    // A clip that is not looped stops at its end (real time, faster with a higher pitch).
-    public bool isPlaying => playing && (loop || (Time.unscaledTime - startedAt) * pitch < clip.length);
-
-    // Starts the clip from its beginning, also when it is already playing.
-    public void Play() {
-      playing = clip != null;
-      startedAt = Time.unscaledTime;
-    }
-    public void Stop() { playing = false; }
+    public void Play() { }
   }
 
   public class AudioListener : Behaviour {

@@ -7,7 +7,5 @@ namespace UnityEngine {
     /// <summary>Half the size.</summary>
     public Vector3 extents { get; set; }
     public Vector3 size { get => extents * 2; set => extents = value * 0.5f; }
-    public Vector3 min => center - extents;
-    public Vector3 max => center + extents;
   }
 }

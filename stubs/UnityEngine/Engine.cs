@@ -121,10 +121,6 @@ namespace UnityEngine {
         if (b.started && b.enabled && !b.destroyed && b.gameObject.live) send(b, name);
     }
 
-    internal static void broadcast(string name, object arg) {
-      foreach (var b in behaviours.ToArray()) if (b.awoken && !b.destroyed && b.gameObject.live) send(b, name, arg);
-    }
-
     static void destroyNow(Object o) {
       if (o.destroyed) return;
       if (o is GameObject go) {

@@ -56,18 +56,12 @@ namespace UnityEngine {
     public static void mouseDown(Vector2 position) => Input.mouse(true, position);
     public static void mouseUp() => Input.mouse(false, Input.mousePosition);
     public static void setScreen(int width, int height) { Screen.width = width; Screen.height = height; }
-    /// <summary>Sends OnApplicationPause(paused) to every active script.</summary>
-    public static void pause(bool paused) => Engine.broadcast("OnApplicationPause", paused);
 
     /// <summary>What Resources.Load(path) returns.</summary>
     public static void registerResource(string path, Object asset) => Resources.assets[path] = asset;
 
     /// <summary>A new prefab (asset) root GameObject.</summary>
     public static GameObject prefab(string name) => new GameObject(name) { isAsset = true };
-
-    /// <summary>Root GameObjects of the scene, active or not, in creation order.</summary>
-    public static List<GameObject> roots() =>
-      Engine.objects.FindAll(o => o.transform.parent == null && !o.isAsset);
 
     /// <summary>Every GameObject or component of type T in the scene, active or not, in creation order.</summary>
     public static List<T> allObjects<T>() where T : Object {

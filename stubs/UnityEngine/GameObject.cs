@@ -13,14 +13,10 @@ namespace UnityEngine {
     public int layer { get; set; }
     public string tag { get; set; } = "Untagged";
 
-    public GameObject() : this("New Game Object") { }
     public GameObject(string name) {
       this.name = name;
       attach(transform = new Transform());
       Engine.objects.Add(this);
-    }
-    public GameObject(string name, params Type[] components) : this(name) {
-      foreach (var t in components) AddComponent(t);
     }
 
     public GameObject gameObject => this;
@@ -62,8 +58,7 @@ namespace UnityEngine {
     public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
     public Component AddComponent(Type type) {
       foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-        foreach (var t in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-          if (t != null && !t.IsAbstract && getComponent(t) == null) AddComponent(t);
+        if (!r.m_Type0.IsAbstract && getComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
       if (type == typeof(RectTransform)) {
         if (!(transform is RectTransform)) swapToRect();
         return transform;

@@ -14,22 +14,20 @@ namespace UnityEngine {
   }
 
   public static class Input {
-    static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+    static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
     static readonly List<Touch> touches = new List<Touch>();
-    static bool mouseHeld, mouseWentDown, mouseWentUp;
+    static bool mouseHeld, mouseWentDown;
 
     public static bool GetKey(KeyCode key) => held.Contains(key);
     public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-    public static bool GetKeyUp(KeyCode key) => up.Contains(key);
     public static int touchCount => touches.Count;
     public static Touch GetTouch(int index) => touches[index];
-    public static bool GetMouseButton(int button) => button == 0 && mouseHeld;
     public static bool GetMouseButtonDown(int button) => button == 0 && mouseWentDown;
-    public static bool GetMouseButtonUp(int button) => button == 0 && mouseWentUp;
     public static Vector3 mousePosition { get; private set; }
 
     internal static void key(KeyCode k, bool pressed) {
-      if (pressed ? held.Add(k) : held.Remove(k)) (pressed ? down : up).Add(k);
+      if (!pressed) held.Remove(k);
+      else if (held.Add(k)) down.Add(k);
     }
 
     internal static void touch(int id, Vector2 pos) {
@@ -53,7 +51,7 @@ namespace UnityEngine {
       mousePosition = pos;
       if (pressed == mouseHeld) return;
       mouseHeld = pressed;
-      if (pressed) mouseWentDown = true; else mouseWentUp = true;
+      if (pressed) mouseWentDown = true;
     }
 
     /// <summary>Screen points pressed this frame: the mouse and touches that began.</summary>
@@ -66,8 +64,7 @@ namespace UnityEngine {
 
     internal static void endFrame() {
       down.Clear();
-      up.Clear();
-      mouseWentDown = mouseWentUp = false;
+      mouseWentDown = false;
       touches.RemoveAll(t => t.phase == TouchPhase.Ended);
       for (var i = 0; i < touches.Count; i++) {
         var t = touches[i];

@@ -6,7 +6,6 @@ namespace UnityEngine {
     public const float PI = (float)Math.PI;
 
     public static float Abs(float f) => Math.Abs(f);
-    public static float Min(float a, float b) => a < b ? a : b;
     public static float Max(float a, float b) => a > b ? a : b;
     public static float Sign(float f) => f >= 0 ? 1 : -1;
     public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;

@@ -19,9 +19,6 @@ namespace UnityEngine {
     }
 
     public void StopCoroutine(Coroutine routine) => routine?.stop();
-    public void StopCoroutine(IEnumerator routine) {
-      foreach (var c in Engine.coroutines.ToArray()) if (c.owner == this && c.routine == routine) c.stop();
-    }
     public void StopAllCoroutines() {
       foreach (var c in Engine.coroutines.ToArray()) if (c.owner == this) c.stop();
     }

@@ -9,11 +9,8 @@ namespace UnityEngine {
     internal bool destroyed;
 
     public virtual string name { get => _name; set => _name = value; }
-    public int GetInstanceID() => id;
 
     public static T Instantiate<T>(T original) where T : Object => (T)Cloner.instantiate(original, null);
-    public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.instantiate(original, parent);
-    public static Object Instantiate(Object original) => Cloner.instantiate(original, null);
 
     /// <summary>Deferred: the object goes away at the end of the current frame.</summary>
     public static void Destroy(Object obj) {
@@ -31,7 +28,6 @@ namespace UnityEngine {
     }
     public static bool operator ==(Object a, Object b) => same(a, b);
     public static bool operator !=(Object a, Object b) => !same(a, b);
-    public static implicit operator bool(Object exists) => !same(exists, null);
     public override bool Equals(object other) => (other == null || other is Object) && same(this, other as Object);
     public override int GetHashCode() => id;
     public override string ToString() => $"{name} ({GetType().FullName})";

@@ -21,10 +21,6 @@ namespace UnityEngine {
     /// <summary>Kinematic bodies ignore forces and gravity but still move by their velocity.</summary>
     public bool isKinematic { get; set; }
     public RigidbodyConstraints2D constraints { get; set; }
-    public Vector2 position {
-      get => transform.position;
-      set => transform.position = new Vector3(value.x, value.y, transform.position.z);
-    }
 
     /// <summary>Force accumulates until the next fixed step; Impulse changes velocity now.</summary>
     public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force) {
@@ -57,7 +53,6 @@ namespace UnityEngine {
         return null;
       }
     }
-    public abstract Bounds bounds { get; }
     internal Vector3 worldCenter => transform.TransformPoint(offset);
     internal abstract float worldRadius { get; }
   }
@@ -67,7 +62,6 @@ namespace UnityEngine {
     internal override float worldRadius {
       get { var s = transform.lossyScale; return radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y)); }
     }
-    public override Bounds bounds => new Bounds(worldCenter, new Vector3(2 * worldRadius, 2 * worldRadius, 0));
   }
 
   public static class Physics2D {

@@ -4,19 +4,14 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
-using System.Text.Json.Serialization;
 
 namespace UnityEngine {
   public static class PlayerPrefs {
     class Store {
       public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
-      public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
       public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
     }
 
-    static readonly JsonSerializerOptions json = new JsonSerializerOptions {
-      NumberHandling = JsonNumberHandling.AllowNamedFloatingPointLiterals
-    };
     static Store store;
     static string path;
 
@@ -25,14 +20,14 @@ namespace UnityEngine {
     /// <summary>Reads the file again if DEXLAND_PLAYERPREFS is set; in-memory prefs are kept otherwise.</summary>
     internal static void reload() {
       path = Environment.GetEnvironmentVariable("DEXLAND_PLAYERPREFS");
-      if (path != null) store = File.Exists(path) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(path), json) : new Store();
+      if (path != null) store = File.Exists(path) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(path)) : new Store();
       else store ??= new Store();
     }
 
     public static void Save() {
       if (path == null) return;
       Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
-      File.WriteAllText(path, JsonSerializer.Serialize(s, json));
+      File.WriteAllText(path, JsonSerializer.Serialize(s));
     }
 
     static void set<A>(Dictionary<string, A> d, string key, A value) {
@@ -43,21 +38,14 @@ namespace UnityEngine {
     static A get<A>(Dictionary<string, A> d, string key, A defaultValue) => d.TryGetValue(key, out var v) ? v : defaultValue;
 
     public static int GetInt(string key, int defaultValue = 0) => get(s.ints, key, defaultValue);
-    public static float GetFloat(string key, float defaultValue = 0) => get(s.floats, key, defaultValue);
     public static string GetString(string key, string defaultValue = "") => get(s.strings, key, defaultValue);
     public static void SetInt(string key, int value) => set(s.ints, key, value);
-    public static void SetFloat(string key, float value) => set(s.floats, key, value);
     public static void SetString(string key, string value) => set(s.strings, key, value);
-    public static bool HasKey(string key) => s.ints.ContainsKey(key) || s.floats.ContainsKey(key) || s.strings.ContainsKey(key);
+    public static bool HasKey(string key) => s.ints.ContainsKey(key) || s.strings.ContainsKey(key);
 
     static void remove(string key) {
       s.ints.Remove(key);
-      s.floats.Remove(key);
       s.strings.Remove(key);
-    }
-    public static void DeleteKey(string key) {
-      remove(key);
-      Save();
     }
 
     public static void DeleteAll() {

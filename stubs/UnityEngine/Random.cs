@@ -8,6 +8,5 @@ namespace UnityEngine {
     public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
     /// <summary>max inclusive.</summary>
     public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
-    public static float value => (float)rng.NextDouble();
   }
 }

@@ -66,16 +66,13 @@ namespace UnityEngine {
       textures = new Dictionary<string, Texture>(source.textures);
     }
 
-    public Texture mainTexture => GetTexture("_MainTex");
     public void SetTexture(string name, Texture value) { textures[name] = value; }
     public Texture GetTexture(string name) => textures.TryGetValue(name, out var t) ? t : null;
   }
 
   public class ParticleSystem : Component {
-    [NonSerialized] bool playing;
-    public bool isPlaying => playing;
-    public void Play() { playing = true; }
-    public void Stop() { playing = false; }
+    public void Play() { }
+    public void Stop() { }
   }
 
   [Serializable]

@@ -3,7 +3,6 @@ namespace UnityEngine {
   public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4 }
 
   public static class SleepTimeout {
-    public const int NeverSleep = -1;
     public const int SystemSetting = -2;
   }
 
@@ -16,6 +15,5 @@ namespace UnityEngine {
     public static bool autorotateToLandscapeLeft { get; set; } = true;
     public static bool autorotateToLandscapeRight { get; set; } = true;
     public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-    public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
   }
 }

@@ -43,18 +43,8 @@ namespace UnityEngine {
 
     /// <summary>Setting it keeps the world position, like SetParent(p, true).</summary>
     public Transform parent { get => _parent; set => SetParent(value, true); }
-    public int childCount => children.Count;
     public Transform GetChild(int index) => children[index];
     public System.Collections.IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
-    /// <summary>A descendant by name or by "a/b" path.</summary>
-    public Transform Find(string n) {
-      var t = this;
-      foreach (var part in n.Split('/')) {
-        t = t.children.Find(c => c.gameObject.name == part);
-        if (t == null) return null;
-      }
-      return t;
-    }
 
     public void SetParent(Transform p) => SetParent(p, true);
     /// <summary>worldPositionStays keeps the world position, rotation and scale; otherwise the local ones are kept.</summary>
@@ -76,7 +66,5 @@ namespace UnityEngine {
     }
   }
 
-  public class RectTransform : Transform {
-    public Vector2 sizeDelta { get; set; }
-  }
+  public class RectTransform : Transform { }
 }

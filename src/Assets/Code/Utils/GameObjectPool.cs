@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Generic;
+using Smooth.Pools;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -9,35 +9,28 @@ namespace Assets.Code.Utils {
   /// object named by tag.
   /// </summary>
   public class GameObjectPool<A> where A : Component {
-    readonly Stack<A> free = new Stack<A>();
-    readonly Transform holder;
-    readonly Func<A> create;
-    readonly Action<A> onBorrow, onRelease;
+    readonly Pool<A> pool;
+    readonly Action<A> onBorrow;
 
     public GameObjectPool(
       string tag, Func<A> create, Action<A> onBorrow, Action<A> onRelease, bool dontDestroyOnLoad
     ) {
-      holder = new GameObject(tag).transform;
+      var holder = new GameObject(tag).transform;
       if (dontDestroyOnLoad) Object.DontDestroyOnLoad(holder.gameObject);
-      this.create = create;
+      pool = new Pool<A>(() => {
+        var a = create();
+        a.transform.SetParent(holder, true);
+        return a;
+      }, onRelease);
       this.onBorrow = onBorrow;
-      this.onRelease = onRelease;
     }
 
     public A borrow() {
-      A a;
-      if (free.Count > 0) a = free.Pop();
-      else {
-        a = create();
-        a.transform.SetParent(holder, true);
-      }
+      var a = pool.Borrow();
       onBorrow(a);
       return a;
     }
 
-    public void release(A a) {
-      onRelease(a);
-      free.Push(a);
-    }
+    public void release(A a) => pool.Release(a);
   }
 }

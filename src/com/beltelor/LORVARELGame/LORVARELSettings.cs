@@ -13,14 +13,9 @@ namespace com.beltelor.LORVARELGame {
   }
 
   public static class LORVARELErrorReporting {
-    static bool initialized;
-
-    /// <summary>Logs every unhandled exception as an error from now on; later calls do nothing.</summary>
-    public static void init() {
-      if (initialized) return;
-      initialized = true;
+    /// <summary>Logs every unhandled exception as an error from now on.</summary>
+    public static void init() =>
       AppDomain.CurrentDomain.UnhandledException += (_, e) => Log.error($"Unhandled exception: {e.ExceptionObject}");
-    }
   }
 
   /// <summary>Measures startup: each openScope is paired with a closeScope.</summary>

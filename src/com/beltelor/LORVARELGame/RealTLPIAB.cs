@@ -10,7 +10,6 @@ using com.beltelor.LORVARELLib.Reactive;
 namespace com.beltelor.LORVARELGame {
   /// <summary>A product's purchase state, kept in the player prefs, and its store details.</summary>
   public interface IPrefStoredPurchase {
-    string sku { get; }
     IRxVal<bool> purchased { get; }
     IRxVal<Option<LORVARELSku>> details { get; }
   }

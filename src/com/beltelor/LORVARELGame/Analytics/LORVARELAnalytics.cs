@@ -54,19 +54,18 @@ namespace com.beltelor.LORVARELGame.Analytics {
     public void report<E>(E e) where E : IConvertableToGA, IFirebaseEvent => analytics.report(e);
   }
 
-  /// <summary>A GA client that sends hits only once the remote config has loaded.</summary>
+  /// <summary>
+  /// The game's GA client. Nothing reaches GA before the remote config loads: the GA whitelist,
+  /// which gates every event, is empty until then.
+  /// </summary>
   public class LORVARELAnalyticsGAClient : IGAClient {
     readonly IGAClient client;
-    readonly Future<LORVARELConfig> configuration;
 
     public LORVARELAnalyticsGAClient(IGAClient client, Future<LORVARELConfig> configuration) {
       this.client = client;
-      this.configuration = configuration;
     }
 
-    public void @event(GAEvent e) {
-      if (configuration.value.isDefined) client.@event(e);
-    }
+    public void @event(GAEvent e) => client.@event(e);
   }
 
   /// <summary>The names of the events each service gets; empty until the remote config sets them.</summary>

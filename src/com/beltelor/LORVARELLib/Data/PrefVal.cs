@@ -24,10 +24,7 @@ namespace com.beltelor.LORVARELLib.Data {
 
     public A value {
       get => read(key, defaultValue);
-      set {
-        write(key, value);
-        PlayerPrefs.Save();
-      }
+      set => write(key, value);
     }
 
     /// <summary>An RxRef starting at the stored value; each change is written back here.</summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 namespace com.beltelor.LORVARELLib.Reactive {
   public interface ISubscription {
-    bool isSubscribed { get; }
     /// <summary>Stops delivery; calling it again does nothing.</summary>
     void unsubscribe();
   }

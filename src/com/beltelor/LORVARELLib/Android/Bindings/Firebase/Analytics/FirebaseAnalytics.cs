@@ -22,9 +22,6 @@ namespace com.beltelor.LORVARELLib.Android.Bindings.Firebase.Analytics {
       new Dictionary<string, OneOf<string, long, double>>();
 
     public static OneOf<string, long, double> param(int v) => (long) v;
-    public static OneOf<string, long, double> param(long v) => v;
-    public static OneOf<string, long, double> param(double v) => v;
-    public static OneOf<string, long, double> param(string v) => v.firebaseParam();
 
     /// <summary>
     /// The string as a parameter value, cut to <see cref="MAX_PARAM_VALUE_LENGTH"/> characters:
