@@ -63,8 +63,17 @@ namespace Dexland.Example {
     /// hold|release KEY (left, right, a, d, escape); touch X Y (pixels, origin bottom-left) and untouch;
     /// click NAME [N] (the Nth active, interactable button of that name, as a tap); wait SECONDS;
     /// scroll DY (the active scroll views' content, canvas pixels, up); show; # comment; quit.
+    /// Then, as a player build does: names the link Application.OpenURL opened, and quits on Application.Quit.
     /// </summary>
     public string run(string line) {
+      var o = command(line);
+      if (EngineHost.lastOpenedUrl != null) o += $"opened {EngineHost.lastOpenedUrl}\n";
+      EngineHost.lastOpenedUrl = null;
+      if (EngineHost.quitRequested) quit = true;
+      return o;
+    }
+
+    string command(string line) {
       var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
       if (words.Length == 0 || words[0].StartsWith("#")) return "";
       var arg = line.Trim().Substring(words[0].Length).Trim();

@@ -187,6 +187,19 @@ public class PlayerState : MonoBehaviour, IMB_Start, IMB_Awake, IMB_Update {
       setupWorld(dif.id);
       difficultyLabel.text = dif.name;
     }, iap);
+    // World i follows the unlock of difficulty i; an unlocked world is confirmed as the settings do.
+    var worlds = new[] { worldA, worldB, worldC };
+    for (var i = 0; i < worlds.Length; i++) {
+      var world = worlds[i];
+      var dif = settingsPanel.difficulties[i];
+      dif.unlocked.subscribe(unlocked => world.setLocked(!unlocked));
+      world.button.onClick.AddListener(() => {
+        if (world.isLocked()) return;
+        settingsPanel.confirmDifficulty(dif);
+        tweenPanelVisibility(worldSelectPanel, false);
+        tweenPanelVisibility(menuPanel, true);
+      });
+    }
     settingsButton.onClick.AddListener(() => settingsPanel.gameObject.SetActive(true));
     difficultyLabel.GetComponent<Button>().onClick.AddListener(() => settingsPanel.gameObject.SetActive(true));
 

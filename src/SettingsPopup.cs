@@ -176,6 +176,14 @@ public class SettingsPopup : PopupBase, IMB_OnEnable {
     difficulty._2.value = difficulties[difficulty._1.value];
   }
 
+  /// <summary>
+  /// Confirms dif as OK does, for a choice made outside the popup (the world select).
+  /// </summary>
+  public void confirmDifficulty(DifficultyData dif) {
+    difficulty._2.value = dif;
+    confirmSettings();
+  }
+
   private void confirmSettings() {
     confirmSetting(difficulty._1, difficulty._2.value.id);
     confirmSetting(soundOn._1, soundOn._2.value);

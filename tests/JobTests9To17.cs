@@ -117,8 +117,7 @@ namespace Dexland.Tests {
       s.run("wait 0.5", "click MoreGames");
       Assert.Null(s.call("UnityEngine.EngineHost", "lastOpenedUrl")); // the config loads after the first game
       finishGame(s);
-      s.run("wait 0.5", "click MoreGames");
-      Assert.Equal("https://example.com/more-games", s.call("UnityEngine.EngineHost", "lastOpenedUrl"));
+      Assert.Contains("opened https://example.com/more-games\n", s.run("wait 0.5", "click MoreGames"));
       Assert.Equal("", s.exceptions);
     }
 
@@ -200,10 +199,26 @@ namespace Dexland.Tests {
     }
 
     [Fact]
-    public void theBackKeyGoesToWorldSelectThenAsksToQuitHidesTheShownPromptAndYesQuits() {
-      var s = start();
+    public void theBackKeyGoesToWorldSelectWhereAnOpenWorldIsChosenThenAsksToQuitHidesTheShownPromptAndYesQuits() {
+      var s = start("\"highscoreA\":80,\"highscoreB\":33");
       string back() => s.run("hold escape", "wait 0.05", "release escape");
       s.run("wait 0.5");
+      back();
+      s.run("wait 0.5");
+      var worlds = s.run("show");
+      Assert.Contains("panels: WorldSelect\n", worlds);
+      Assert.Contains("WorldHardLockedLabel: Locked", worlds);
+      Assert.DoesNotContain("WorldMediumLockedLabel", worlds);
+      s.run("click WorldHard", "wait 0.5"); // locked: nothing happens
+      Assert.Equal(worlds.Substring(worlds.IndexOf('\n')), s.run("show").Substring(worlds.IndexOf('\n')));
+      s.run("click WorldMedium", "wait 0.5");
+      var menu = s.run("show");
+      Assert.Contains("panels: Menu\n", menu);
+      Assert.Contains("Difficulty: Medium\n", menu);
+      Assert.Contains("BestScore: 33\n", menu);
+      Assert.Contains("[spikes-medium]", s.run("click Play", "wait 5", "show"));
+      s = new GameSession(s.prefs);
+      Assert.Contains("Difficulty: Medium\n", s.run("wait 0.5", "show"));
       back();
       s.run("wait 0.5");
       Assert.Contains("panels: WorldSelect\n", s.run("show"));
@@ -216,7 +231,7 @@ namespace Dexland.Tests {
       Assert.DoesNotContain("Quit?", s.run("show"));
       back();
       s.run("wait 0.5", "click PopupLeft");
-      Assert.True((bool) s.call("UnityEngine.EngineHost", "quitRequested"));
+      Assert.True((bool) s.host.quit); // the start ends
       Assert.Equal("", s.exceptions);
     }
   }

@@ -17,8 +17,8 @@ namespace UnityEngine {
 
     /// <summary>Set by Application.Quit().</summary>
     public static bool quitRequested { get; internal set; }
-    /// <summary>The last Application.OpenURL argument.</summary>
-    public static string lastOpenedUrl { get; internal set; }
+    /// <summary>The last Application.OpenURL argument; the host clears it once it has shown it.</summary>
+    public static string lastOpenedUrl { get; set; }
     /// <summary>Exceptions thrown by scripts' messages and coroutines (Unity logs and goes on).</summary>
     public static readonly List<Exception> exceptions = new List<Exception>();
 
