@@ -18,6 +18,7 @@ public class ContinuePopup : MonoBehaviour, IMB_Update {
     this.onNo = onNo;
     this.timerPaused = false;
 
+    continueButton.onClick.RemoveAllListeners();
     // The poppedUp check means only the first of yes or timeout fires per show.
     continueButton.onClick.AddListener(() => {
       if (!poppedUp) return;
@@ -26,6 +27,7 @@ public class ContinuePopup : MonoBehaviour, IMB_Update {
     });
 
     watchAdButton.gameObject.SetActive(incentivizedAvailable);
+    watchAdButton.onClick.RemoveAllListeners();
     watchAdButton.onClick.AddListener(() => onShowAdPressed());
 
     continueButton.enabled = continueEnabled;

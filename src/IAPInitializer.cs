@@ -74,8 +74,7 @@ public class IAPInitializer {
       skus: this.iaps.skus
     );
 
-    // iabOpt stays None until billing support resolves. If ads load before that, no purchase
-    // subscriptions are made.
+    // iabOpt stays None until billing support resolves.
     tlpGame.iab.billingSupported.onComplete(supported => iabOpt = supported);
   }
 
@@ -97,8 +96,10 @@ public class IAPInitializer {
     var adsDelayedSub = parseResult.initTLPAds(tlpGame: tlpGame);
       adsDelayedSub.future.onComplete(ads => {
         adsOpt = F.some(ads);
-        // Buying any product in allPurchases shuts ads down and raises adsSuicided.
-        foreach (var supported in iabOpt) {
+        // Buying any product in allPurchases shuts ads down and raises adsSuicided, once billing
+        // support has resolved.
+        tlpGame.iab.billingSupported.onComplete(supportedOpt => {
+        foreach (var supported in supportedOpt) {
           foreach (var order in iaps.allPurchases) {
             var purchase = supported.getPurchase(order.skuForCurrentPlatform);
             purchase.purchased.subscribe(purchased => {
@@ -109,6 +110,7 @@ public class IAPInitializer {
             });
           }
         }
+        });
       });
       adsDelayedSub.tryInit();
     }

@@ -25,6 +25,7 @@ public class MoveTowardsMagnet : MonoBehaviour, com.beltelor.LORVARELLib.Compone
 
 	public float power;
     private float closenessThreshold;
+    float? maxGrindVolume;
 
     private readonly List<ISubscription> subscriptions = new List<ISubscription>();
     readonly IRxRef<bool> _close = RxRef.a(true);
@@ -90,13 +91,16 @@ public class MoveTowardsMagnet : MonoBehaviour, com.beltelor.LORVARELLib.Compone
 
         // Grind sound
         player.grindSound.Play();
-	    var grindMaxVolume = player.grindSound.volume;
+	    // Read once: a later init finds the volume eased toward zero.
+	    var grindMaxVolume = maxGrindVolume ??= player.grindSound.volume;
         player.grindSound.volume = 0;
         var grinding = false;
         subscriptions.Add(leftGrind.zip(rightGrind).subscribe(t => grinding = t._1 || t._2));
 	    // Eases volume toward the target each frame; with a factor of 15 at 60 fps about a quarter
-	    // of the remaining gap closes per frame. Returning true keeps the callback running.
+	    // of the remaining gap closes per frame. Returning true keeps the callback running, until a
+	    // later init replaces the binding.
 	    ASync.EveryFrame(() => {
+	        if (this.binding != binding) return false;
 	        var volume = 0f;
 	        if (grinding) volume = grindMaxVolume;
 	        player.grindSound.volume = Mathf.Lerp(player.grindSound.volume, volume, Time.deltaTime * 15f);

@@ -66,8 +66,7 @@ namespace Dexland.Tests.Rules {
       }
       Assert.Equal(tri.Select(v => v.position), mesh(false));
       var moved = tri.Select(v => v.position + Vector3.up).ToList();
-      var m = mesh(true);
-      Assert.Equal(moved, m.Skip(m.Count - 3));
+      Assert.Equal(moved, mesh(true)); // in place of the old triangle, not beside it
     }
 
     [Fact]

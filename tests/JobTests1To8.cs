@@ -258,11 +258,12 @@ namespace Dexland.Tests {
 
     [Fact]
     public void theSkinListPreviewsTheMiddleItemCoinsBuy2500Then5000TheStoreRefusesUntilPaidAndOkKeepsTheSkin() {
-      var s = start("\"coins\":3000");
+      var s = start("\"coins\":3000,\"tutorial_passed\":1");
       dynamic g = s.host.game;
       s.run("click ChooseSkin", "wait 0.2");
       Assert.Contains("SkinSelectOKText: OK", s.run("show"));
-      s.run("scroll 320", "wait 1.1"); // the second item (Neon) to the middle
+      Assert.Equal("SkinClassic(Clone)", (string) g.skinSelectScreen.selectedParent.GetChild(0).name); // the first item, in the middle
+      s.run("scroll 340", "wait 1.1"); // the second item (Neon) to the middle, past the enlarged first
       Assert.Contains("SkinSelectOKText: Unlock", s.run("show"));
       Assert.Equal("SkinNeon(Clone)", (string) g.skinSelectScreen.selectedParent.GetChild(0).name);
       Assert.Equal("Neon-background", (string) g.uiBinding.background.sprite.name);
@@ -284,6 +285,11 @@ namespace Dexland.Tests {
       Assert.Contains("skin Lava", s.run("click SkinSelectOK", "show"));
       Assert.Equal("dexland.skin.lava", saved(s, "skin-last", "strings").GetString());
       Assert.Equal(500, saved(s, "coins").GetInt32());
+
+      // With the second skin, grinding at the left edge brings the grind sound up to its full volume (0.5).
+      s.run("click Play", "hold left");
+      playSafe(s, 3);
+      Assert.InRange((float) g.grindSound.volume, 0.45f, 0.5f);
       Assert.Equal("", s.exceptions);
     }
   }

@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json;
 using Xunit;
 
@@ -108,6 +109,14 @@ namespace Dexland.Tests {
       Assert.Equal(0, count(logOf(() => finishGame(s)), "Showing interstitial"));
       Assert.Equal(1, count(logOf(() => finishGame(s)), "Showing interstitial"));
       Assert.Equal(1, count(logOf(() => finishGame(s)), "Showing interstitial"));
+
+      // On the fourth continue popup of the session, its ad button starts one ad, not one a popup.
+      dynamic g = s.host.game;
+      s.run("click Play", "hold left", "hold right");
+      Assert.True(until(s, () => g.dead, 40));
+      object popup = g.continuePopup;
+      dynamic watchAd = popup.GetType().GetField("watchAdButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(popup);
+      Assert.Equal(1, count(logOf(() => watchAd.onClick.Invoke()), "Showing Incentivized View"));
       Assert.Equal("", s.exceptions);
     }
 

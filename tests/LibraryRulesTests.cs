@@ -175,6 +175,19 @@ namespace Dexland.Tests.Rules {
       Assert.Same(boom, Assert.Throws<InvalidOperationException>(() => failing.execute()));
       var silent = new SyncOtherThreadOp<int>(new Exec((s, e) => { }), timeoutMs: 50);
       Assert.Equal(0, silent.execute());
+
+      // Each call of one op stands alone: an earlier error, result or late answer is not its own.
+      var calls = new Queue<Act<Act<int>, Act<Exception>>>(new Act<Act<int>, Act<Exception>>[] {
+        (s, e) => e(boom), (s, e) => s(7), (s, e) => { },
+        (s, e) => Task.Run(() => { Thread.Sleep(150); s(5); }), (s, e) => Task.Run(() => { Thread.Sleep(30); s(8); })
+      });
+      var reused = new SyncOtherThreadOp<int>(new Exec((s, e) => calls.Dequeue()(s, e)), timeoutMs: 100);
+      Assert.Throws<InvalidOperationException>(() => reused.execute());
+      Assert.Equal(7, reused.execute());
+      Assert.Equal(0, reused.execute());
+      Assert.Equal(0, reused.execute());
+      Thread.Sleep(200);
+      Assert.Equal(8, reused.execute());
     }
 
     [Fact]

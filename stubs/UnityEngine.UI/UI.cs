@@ -85,6 +85,8 @@ namespace UnityEngine.UI {
       foreach (var i in indices) stream.Add(verts[i]);
     }
 
+    public void Clear() { verts.Clear(); indices.Clear(); }
+
     // Appends: the existing vertices stay.
     public void AddUIVertexTriangleStream(List<UIVertex> stream) {
       foreach (var v in stream) { indices.Add(verts.Count); verts.Add(v); }

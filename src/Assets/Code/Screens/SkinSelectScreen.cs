@@ -42,7 +42,8 @@ namespace Assets.Code.Screens {
 
         private float halfScrollHeight;
 
-        private int selectedID;
+        // -1 until the first selection is shown.
+        private int selectedID = -1;
 
         float selectedElmMultiplier = 1.5f; // 150.0% of default element size (2f then would be actually double, 200.0%)
 
@@ -160,12 +161,14 @@ namespace Assets.Code.Screens {
             // preview from restarting on every scroll event.
             if (highestMagID < 0 || highestMagID == selectedID) return;
 
-            var selectedItem = itemsList[selectedID];
-            // The previous selection returns to its list slot and normal height before the new one
-            // is enlarged.
-            selectedItem.attachToParent();
+            if (selectedID >= 0) {
+                var selectedItem = itemsList[selectedID];
+                // The previous selection returns to its list slot and normal height before the new
+                // one is enlarged.
+                selectedItem.attachToParent();
 
-            selectedItem.layoutElement.preferredHeight = defaultElementHeight;
+                selectedItem.layoutElement.preferredHeight = defaultElementHeight;
+            }
 
             selectedID = highestMagID;
             showSelected(selectedID);

@@ -18,7 +18,9 @@ namespace Assets.Code.UI {
       // Quads expand into triangles, so one 4-vertex quad yields 6 entries.
       vh.GetUIVertexStream(vertexList);
       ModifyVertices(vertexList);
+      vh.Clear();
       vh.AddUIVertexTriangleStream(vertexList);
+      ListPool<UIVertex>.Instance.Release(vertexList);
     }
   }
 }

@@ -20,12 +20,13 @@ namespace Assets.Vendor.LORVARELLib.Concurrent {
     /// Blocks the calling thread for up to timeoutMs, waiting for either callback.
     /// </summary>
     public A execute() {
+      // A call starts clear of an earlier call's signal, error and result.
+      evt.Reset(); completedException = null; result = default(A);
       executor.execute(
         a => { result = a; evt.Set(); }, 
         err => { completedException = err; evt.Set(); }
       );
-      // If neither callback fires in time, the wait still returns. The method then returns
-      // whatever result holds, which is default(A) on the first call.
+      // If neither callback fires in time, the wait still returns, and so does default(A).
       evt.WaitOne(timeoutMs);
       if (completedException != null) throw completedException;
       return result;
