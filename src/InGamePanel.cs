@@ -1,7 +1,9 @@
 using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Extensions;
+using com.beltelor.LORVARELLib.Functional;
 using UnityEngine;
 using UnityEngine.UI;
+using Coroutine = com.beltelor.LORVARELLib.Concurrent.Coroutine;
 
 public class InGamePanel : MonoBehaviour {
   [SerializeField] Image powerupFront;
@@ -11,6 +13,7 @@ public class InGamePanel : MonoBehaviour {
   [SerializeField] RectTransform powerupTopPos;
   [SerializeField] RectTransform powerupBottomPos;
   public CanvasGroup canvasGroup;
+  Option<Coroutine> hideDescriptionOpt = F.none<Coroutine>();
 
   /// <summary>
   /// Shows the power-up icon and hides its description after 3 seconds. Camera flip uses the bottom
@@ -21,7 +24,9 @@ public class InGamePanel : MonoBehaviour {
     powerupBack.sprite = powerup.sprite;
     powerupDescription.text = powerup.description;
     powerupDescription.gameObject.SetActive(true);
-    ASync.WithDelay(3f, () => powerupDescription.gameObject.SetActive(false));
+    // Only the latest power-up's timer hides the description.
+    foreach (var c in hideDescriptionOpt) c.stop();
+    hideDescriptionOpt = F.some(ASync.WithDelay(3f, () => powerupDescription.gameObject.SetActive(false)));
     // Camera flip goes to the bottom slot, every other power-up to the top.
     if (powerup.data.type == PowerUpType.CAMERA_FLIP) enablePowerup(true, true);
     else enablePowerup(true, false);

@@ -74,6 +74,7 @@ public class Replay : MonoBehaviour {
   }
 
   public void drop() {
+    pulseFlow.pause();
     setRenderers(true);
     // Reset to the shrunken scale so the grow-in always starts from the same size.
     transform.localScale = targetScale * startScaleMultiplier;

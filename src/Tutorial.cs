@@ -123,8 +123,8 @@ class Tutorial : MonoBehaviour, IMB_Start {
     }
     
     canGoOn = false;
-    // The pulse is paused so it stops setting alpha while the hint fades to 0.
-    chain.pause();
+    // The pulse is destroyed so it stops setting alpha while the hint fades to 0.
+    chain.destroy();
     Go.to(ctf, hintXFDuration, new GoTweenConfig()
       .setEaseType(hintXFEase)
       .floatProp("value", 0)

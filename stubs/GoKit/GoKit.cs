@@ -56,6 +56,9 @@ public abstract class AbstractGoTween {
 
   public void pause() { running = false; }
 
+  // Stops for good; Go drops it on its next update.
+  public void destroy() { running = false; isComplete = true; }
+
   // Goes back to the start and plays. There are no delays, so skipDelay changes nothing.
   public void restart(bool skipDelay = true) {
     elapsed = 0;

@@ -70,8 +70,7 @@ namespace com.beltelor.LORVARELGame {
           ScreenOrientation.Portrait, ScreenOrientation.PortraitUpsideDown
         } :
         new[] {
-          ScreenOrientation.LandscapeLeft, ScreenOrientation.LandscapeLeft,
-          ScreenOrientation.LandscapeRight
+          ScreenOrientation.LandscapeLeft, ScreenOrientation.LandscapeRight
         };
 
       // Autorotation is limited to the two orientations that match the portrait flag.

@@ -14,7 +14,7 @@ namespace com.beltelor.LORVARELGame.Configuration {
 
     public override string ToString() {
       return $"{nameof(AppGradeCfg)}[" +
-        $"{nameof(appId)}: {appId}" +
+        $"{nameof(appId)}: {appId}, " +
         $"{nameof(interstitialsMode)}: {interstitialsMode}" +
         "]";
     }
