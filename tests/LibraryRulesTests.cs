@@ -177,16 +177,15 @@ namespace Dexland.Tests.Rules {
       Assert.Equal(0, silent.execute());
 
       // Each call of one op stands alone: an earlier error, result or late answer is not its own.
+      Act<int> late = null;
       var calls = new Queue<Act<Act<int>, Act<Exception>>>(new Act<Act<int>, Act<Exception>>[] {
-        (s, e) => e(boom), (s, e) => s(7), (s, e) => { },
-        (s, e) => Task.Run(() => { Thread.Sleep(150); s(5); }), (s, e) => Task.Run(() => { Thread.Sleep(30); s(8); })
+        (s, e) => e(boom), (s, e) => s(7), (s, e) => late = s, (s, e) => new Thread(() => { Thread.Sleep(30); s(8); }).Start()
       });
-      var reused = new SyncOtherThreadOp<int>(new Exec((s, e) => calls.Dequeue()(s, e)), timeoutMs: 100);
+      var reused = new SyncOtherThreadOp<int>(new Exec((s, e) => calls.Dequeue()(s, e)), timeoutMs: 300);
       Assert.Throws<InvalidOperationException>(() => reused.execute());
       Assert.Equal(7, reused.execute());
-      Assert.Equal(0, reused.execute());
-      Assert.Equal(0, reused.execute());
-      Thread.Sleep(200);
+      Assert.Equal(0, reused.execute()); // times out, then answers
+      late(5);
       Assert.Equal(8, reused.execute());
     }
 
