@@ -13,11 +13,14 @@ namespace Dexland.Tests {
   public class JobTests1To8 {
     const BindingFlags hidden = BindingFlags.Instance | BindingFlags.NonPublic;
 
-    // A session on PlayerPrefs that start with the given ints and strings (JSON members).
+    // A session on PlayerPrefs that start with the given ints and strings (JSON members), its spawns
+    // seeded so that each run meets the same obstacles and pickups.
     static GameSession start(string ints, string strings = "") {
       var prefs = Path.Combine(Path.GetTempPath(), $"dexland-{Guid.NewGuid():N}.prefs");
       File.WriteAllText(prefs, $"{{\"ints\":{{{ints}}},\"strings\":{{{strings}}}}}");
-      return new GameSession(prefs);
+      var s = new GameSession(prefs);
+      s.call("UnityEngine.Random", "InitState", 1);
+      return s;
     }
 
     static JsonElement saved(GameSession s, string key, string kind = "ints") =>
